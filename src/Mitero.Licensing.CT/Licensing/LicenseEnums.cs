@@ -1,0 +1,43 @@
+namespace Mitero.LicService.Library
+{
+    public class LicenseEnums
+    {
+        internal const string NAME_FIELD = "Name=";
+        internal const string EMAIL_FIELD = "Email=";
+        internal const string COMPANY_FIELD = "Company=";
+
+        internal static readonly string[] SERIAL_STRINGS = { "Serial=", "Serial =" };
+        internal static readonly string[] SERIAL_SIGNSSTRIPES_STRINGS = { "SerialMiteroSignsAndStripes=", "SerialMiteroSignsAndStripes =", "Serial Mitero Signs And Stripes=", "Serial Mitero Signs And Stripes =" };
+        internal static readonly string[] SERIAL_REPORT_STRINGS = { "SerialMiteroReporting=", "SerialMiteroReporting =", "Serial Mitero Reporting=", "Serial Mitero Reporting =" };
+        internal static readonly string[] SERIAL_SWEPT_STRINGS = { "SerialMiteroSweptPath=", "SerialMiteroSweptPath =", "Serial Mitero Swept Path=", "Serial Mitero Swept Path =" };
+        internal static readonly string[] SERIAL_SITE_STRINGS = { "SerialMiteroCivilModeler=", "SerialMiteroCivilModeler =", "Serial Mitero Civil Modeler=", "Serial Mitero Civil Modeler =" };
+
+        public enum LicenseActivationModuleEnum
+        {
+            CODE_REVIT = 2,
+            CODE_CIVIL = 5,
+            CODE_ACAD = 8,
+            CODE_PLANT = 16,
+            CODE_SIGNSSTRIPES = 16,
+            CODE_REPORT = 32,
+            CODE_SWEPT = 64,
+            CODE_CIVIL_MODELER = 128,
+        }
+
+        public enum LicenseFeatureEnum
+        {
+            BA_CIVIL = 0,
+            BA_REVIT = 1,
+            BA_ACAD = 2,
+            BA_SIGNS = 3, 
+            BA_REPORT = 4,
+            BA_SWEPT = 5,
+            BA_SITE = 6,
+        }
+
+        public static int GetLicenseFeatureValue(LicenseFeatureEnum feature)
+        {
+            return (int)feature + 1;
+        }
+    }
+}
