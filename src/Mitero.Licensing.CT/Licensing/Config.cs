@@ -6,6 +6,14 @@ namespace Mitero.Licensing.CurvesAndTurns
         {
             return "activate/service2000.asmx/Activate?input=";
         }
+        public static string GetHeartbeatUrl()
+        {
+            return "activate/service2000.asmx/Heartbeat?input=";
+        }
+        public static string GetVersionsUrl()
+        {
+            return "activate/service2000.asmx/Versions";
+        }
         internal const string NAME_CIVIL3D_TOOLKIT = "Mitero Toolkit for Civil 3D";
         internal const string NAME_REVIT_TOOLKIT = "Mitero Toolkit for Revit";
         internal const string NAME_ACAD_TOOLKIT = "Mitero Toolkit for AutoCAD";
