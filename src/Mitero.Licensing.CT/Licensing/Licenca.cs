@@ -267,23 +267,23 @@ namespace Mitero.Licensing.CurvesAndTurns
             }
         }
 
-        private static void ExtractInfo(string[] fieldNames, string line, ref string name)
+        private static void ExtractInfo(string[] fieldNames, string line, ref string value)
         {
             foreach (var fieldName in fieldNames)
             {
                 if (line.StartsWith(fieldName))
                 {
-                    name = line.Replace(fieldName, "").Trim();
+                    value = line.Replace(fieldName, "").Trim();
                     break;
                 }
             }
         }
 
-        private static void ExtractInfo(string fieldName, string line, ref string name)
+        private static void ExtractInfo(string fieldName, string line, ref string value)
         {
             if (line.StartsWith(fieldName))
             {
-                name = line.Replace(fieldName, "").Trim();
+                value = line.Replace(fieldName, "").Trim();
             }
         }
 
@@ -297,33 +297,33 @@ namespace Mitero.Licensing.CurvesAndTurns
             return VersionsModel.GetVersions(Url);
         }
 
-        internal static string TranslateFeatureToProduct(int f)
+        internal static string TranslateFeatureToProduct(int feature)
         {
-            if (f == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_CIVIL))
+            if (feature == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_CIVIL))
             {
                 return Config.NAME_CIVIL3D_TOOLKIT;
             }
-            if (f == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_REVIT))
+            if (feature == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_REVIT))
             {
                 return Config.NAME_REVIT_TOOLKIT;
             }
-            if (f == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_ACAD))
+            if (feature == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_ACAD))
             {
                 return Config.NAME_ACAD_TOOLKIT;
             }
-            if (f == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_SIGNS))
+            if (feature == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_SIGNS))
             {
                 return Config.NAME_SIGNS;
             }
-            if (f == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_REPORT))
+            if (feature == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_REPORT))
             {
                 return Config.NAME_REPORTING;
             }
-            if (f == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_SWEPT))
+            if (feature == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_SWEPT))
             {
                 return Config.NAME_SWEPT;
             }
-            if (f == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_SITE))
+            if (feature == LicenseEnums.GetLicenseFeatureValue(LicenseEnums.LicenseFeatureEnum.BA_SITE))
             {
                 return Config.NAME_CIVIL_MODELER;
             }
